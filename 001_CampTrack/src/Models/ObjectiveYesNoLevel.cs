@@ -1,0 +1,10 @@
+namespace CampTrack.Models
+{
+    public enum ObjectiveYesNoLevel
+    {
+        [Header("No")]
+        No = 0,
+        [Header("Yes")]
+        Yes,
+    }
+}
