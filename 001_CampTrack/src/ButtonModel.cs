@@ -6,7 +6,6 @@ using CampTrack.Views;
 using CampTrack.ViewModels;
 using System.Collections.Generic;
 using CampTrack.Helpers;
-using static CampTrack.Enums;
 
 namespace CampTrack
 {

@@ -1141,7 +1141,7 @@ namespace CampTrack.Helpers
                         switch (t.Name.ToUpper())
                         {
                             case "ADVANCEMENT":
-                                vm.CurrentTable = row[1].Replace("ID:","").ReadableString();
+                                vm.CurrentTable = Utilities.ReadableString(row[1].Replace("ID:",""));
                                 vm.OnViewChanged();
                                 // Advancements are keyed by their name (the first data column),
                                 // and that name is remembered so following requirement rows can be

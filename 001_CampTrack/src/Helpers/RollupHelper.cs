@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using CampTrack.Models;
-using static CampTrack.Models.ModelHelpers;
 
 namespace CampTrack.Helpers
 {

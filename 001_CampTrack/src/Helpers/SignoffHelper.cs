@@ -1,6 +1,5 @@
 using CampTrack.Models;
 using Xamarin.Forms;
-using static CampTrack.Models.ModelHelpers;
 
 namespace CampTrack.Helpers
 {

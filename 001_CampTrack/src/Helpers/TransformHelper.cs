@@ -1,7 +1,6 @@
 using CampTrack.Models;
 using System;
 using System.Collections.Generic;
-using static CampTrack.Models.ModelHelpers;
 
 namespace CampTrack.Helpers
 {

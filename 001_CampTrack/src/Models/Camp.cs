@@ -4,15 +4,44 @@ using SQLite;
 namespace CampTrack.Models
 {
     /// <summary>
-    /// Represents entry in camp history
+    /// Stored camp record; deletion is shown by Active being false. It also holds the fields
+    /// of an entry in camp history.
     /// </summary>
     [Table("Camp")]
     public class Camp
     {
         /// <summary>
-        /// Index
+        /// Primary key.
         /// </summary>
-        [PrimaryKey, AutoIncrement]
+        [PrimaryKey]
+        public string Id { get; set; }
+
+        [Ignore]
+        public bool Deleted { get { return !Active; } }
+
+        public string Name { get; set; }  // SearchKey1
+
+        public string Director { get; set; }
+
+        public DateTime LastUpdateTime { get; set; }
+
+        public string LastUpdateUser { get; set; }
+
+        public DateTime ServerUpdateTime { get; set; }
+
+        public bool Active { get; set; }
+        
+        /// <summary>
+        /// The name is used directly as the key.
+        /// </summary>
+        public void SetKey(string name)
+        {
+            this.Id = name;
+        }
+
+        /// <summary>
+        /// Index of the camp history entry
+        /// </summary>
         public int CampID { get; set; }
         private DateTime _Date;
         /// <summary>
@@ -23,10 +52,6 @@ namespace CampTrack.Models
             get { return _Date; }
             set { _Date = value.Date; } 
         }
-        /// <summary>
-        /// Name of camp
-        /// </summary>
-        public string Name { get; set; }
         /// <summary>
         /// Street address line 1
         /// </summary>

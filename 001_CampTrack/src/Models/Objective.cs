@@ -32,7 +32,7 @@ namespace CampTrack.Models
 
 
         /// <summary>
-        /// Resets fields that don't apply to the chosen repetition type to -1 or Unlimited. This
+        /// Resets fields that don't apply to the chosen repetition type to -1 or None. This
         /// stops stale numbers from being stored or shown. Call it before saving.
         /// </summary>
         public void FinalizeValues()
@@ -50,7 +50,7 @@ namespace CampTrack.Models
             {
                 // A duration applies only to day and week attempts, which matches the check in
                 // BuildMastery.
-                ObjDurationType = (int)ObjectiveDurationType.Unlimited;
+                ObjDurationType = (int)ObjectiveDurationType.None;
                 ObjDurationN1 = -1;
                 ObjDurationN2 = -1;
             } else {
@@ -76,13 +76,13 @@ namespace CampTrack.Models
             ObjectiveDurationType durationType = (ObjectiveDurationType)ObjDurationType;
 
             string masteryForm = "Mastery will occur when progress";
-            // For Yes_No, NN is 1 for Yes and 0 for No. Any other NN value falls through to the
+            // For YesNo, NN is 1 for Yes and 0 for No. Any other NN value falls through to the
             // numeric wording.
-            if (measurementType == ObjectiveMeasurementType.Yes_No && ObjMeasurementNN == 1)
+            if (measurementType == ObjectiveMeasurementType.YesNo && ObjMeasurementNN == 1)
             {
                 masteryForm += " is marked as Yes";
             }
-            else if (measurementType == ObjectiveMeasurementType.Yes_No && ObjMeasurementNN == 0)
+            else if (measurementType == ObjectiveMeasurementType.YesNo && ObjMeasurementNN == 0)
             {
                 masteryForm += " is marked as No";
             }
@@ -193,7 +193,7 @@ namespace CampTrack.Models
             {
                 // The date is shown if the goal has several objectives, or if this date differs
                 // from the goal's end date.
-                if (goal.GoaObjectivesType == (int)GoalObjectivesType.Multiple
+                if (goal.GoaObjectivesType != (int)ObjectivesType.Single
                     || this.ObjTargetDate != goal.GoaEndDate)
                 {
                     // In a custom format, "/" is the current culture's date separator.

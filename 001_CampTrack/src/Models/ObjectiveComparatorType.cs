@@ -13,4 +13,14 @@ namespace CampTrack.Models
         [Header("Exactly")]
         Exactly
     }
+
+    /// <summary>
+    /// Progress grid codes, stored in Objective's int fields as the enum's values.
+    /// </summary>
+    public static class Comparator
+    {
+        public const int EqualTo = (int)ObjectiveComparatorType.Exactly;
+        public const int No_Greater_Than = (int)ObjectiveComparatorType.At_Most;
+        public const int Yes_No = (int)ObjectiveComparatorType.Exactly;
+    }
 }

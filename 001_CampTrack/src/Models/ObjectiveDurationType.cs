@@ -15,4 +15,12 @@ namespace CampTrack.Models
         [Header("None")]
         None = 5
     }
+
+    /// <summary>
+    /// Progress grid codes, stored in Objective's int fields as the enum's values.
+    /// </summary>
+    public static class DurationType
+    {
+        public const int Duration_Minutes_to_Complete = (int)ObjectiveDurationType.None;
+    }
 }

@@ -17,6 +17,11 @@ namespace CampTrack.Models
         [Ignore]
         public bool Deleted { get { return !Active; } }
 
+        /// <summary>
+        /// A unique index: inserting a second staff member with the same Name fails with a SQLite
+        /// constraint error.
+        /// </summary>
+        [Indexed(Name = "NameIndex", Order = 1, Unique = true)]
         public string Name { get; set; }
 
         public string FirstName { get; set; }
@@ -32,11 +37,14 @@ namespace CampTrack.Models
 
         public string Password { get; set; }
 
+        [Ignore]
+        public string Role { get; set; }    // Read from the RoleLevel table. No need to persist.
+
         public DateTime LastUpdateTime { get; set; }
 
         public string LastUpdateUser { get; set; }
 
-        public DateTime ServerUpdateTime { get; set; }
+        public DateTime ServerUpdateTime { get; set; }  // used to catch server-generated updates, and also to bump server-unknown updates
 
         public bool Active { get; set; }
     }

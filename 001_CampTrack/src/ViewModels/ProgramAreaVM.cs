@@ -89,7 +89,7 @@ namespace CampTrack.ViewModels
         {
             // Only active camps are listed, so a program area tied to an inactive camp gets index
             // -1 and no selection in the picker.
-            _camps = App.Database.GetCampList(Common.FetchType.Active, default(DateTime)).Result;
+            _camps = App.Database.GetCampList(FetchType.Active, default(DateTime)).Result;
 
             _campNames = _camps
                 .Select(item => item.Name)
@@ -264,7 +264,7 @@ namespace CampTrack.ViewModels
                 pa.Name = pa.Name.Substring(0, 1).ToUpper() + pa.Name.Substring(1);
             }
 
-            var items = App.Database.GetProgramAreaList(Common.FetchType.Active, default(DateTime)).Result;
+            var items = App.Database.GetProgramAreaList(FetchType.Active, default(DateTime)).Result;
             // Duplicates are checked only for new entries and only within the same camp, against
             // active areas.
             if (string.IsNullOrEmpty(pa.Id) && msg == string.Empty && items.Any(t => t.Name == pa.Name && t.Camp == pa.Camp))

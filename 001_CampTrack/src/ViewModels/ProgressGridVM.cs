@@ -1,7 +1,7 @@
 using CampTrack.Helpers;
 using CampTrack.Models;
 using CampTrack.Views;
-using CampTrack.Views.ViewHelpers;
+using static CampTrack.Views.ViewHelpers;
 /// <summary>
 /// ProgressGridViewModel - an instance for displaying the Page for ProgressGridPage Model
 /// </summary>

@@ -79,7 +79,7 @@ namespace CampTrack.ViewModels
         private void ConstructorInit()
         {
             // Only active staff can be picked as director; an inactive director gives index -1.
-            _staffs = App.Database.GetStaffList(Common.FetchType.Active, default(DateTime)).Result;
+            _staffs = App.Database.GetStaffList(FetchType.Active, default(DateTime)).Result;
 
             _staffNames = _staffs
                 .Select(item => item.Name)

@@ -119,7 +119,7 @@ namespace CampTrack.ViewModels
         private void ConstructorInit()
         {
             // Initialized with all program areas
-            _programAreas = App.Database.GetProgramAreaList(Common.FetchType.Active, default(DateTime)).Result;
+            _programAreas = App.Database.GetProgramAreaList(FetchType.Active, default(DateTime)).Result;
 
             _programAreaNames = new List<string>();
             foreach (ProgramAreaJoin p in _programAreas)

@@ -207,7 +207,7 @@ namespace CampTrack.ViewModels
                 week.Name = week.Name.Substring(0, 1).ToUpper() + week.Name.Substring(1);
             }
 
-            var weeks = App.Database.GetWeekList(Common.FetchType.Active, default(DateTime)).Result;
+            var weeks = App.Database.GetWeekList(FetchType.Active, default(DateTime)).Result;
             // Duplicate names are checked only for new weeks, against active weeks.
             if (string.IsNullOrEmpty(week.Id) && msg == string.Empty && weeks.Any(t => t.Name == week.Name))
             {

@@ -1,4 +1,3 @@
-using CampTrack.Data;
 using CampTrack.Models;
 using CampTrack.ViewModels;
 using System;
@@ -61,12 +60,12 @@ namespace CampTrack.Views
                     // A new requirement takes its name as key, so a duplicate name makes the
                     // insert fail.
                     bare.Id = bare.Name;
-                    await App.Database.InsertAsync(bare);
+                    App.Database.InsertAsync(bare);
                 }
                 else
                 {
 
-                    await App.Database.SaveAsync(bare);
+                    App.Database.SaveAsync(bare);
                 }
             }
             catch

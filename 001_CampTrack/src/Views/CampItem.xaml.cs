@@ -3,6 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
+using CampTrack.Models;
 using CampTrack.ViewModels;
 
 namespace CampTrack.Views
@@ -10,6 +11,9 @@ namespace CampTrack.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CampItem : ContentPage
 	{
+        /// <summary>
+        /// View of Camp object
+        /// </summary>
 		public CampItem ()
 		{
 			InitializeComponent ();

@@ -10,7 +10,6 @@ namespace CampTrack.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Views\\Admin\\ProgramAreaInitializeTablet.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProgramAreaInitializeTablet : ContentPage
     {

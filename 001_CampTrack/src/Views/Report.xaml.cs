@@ -55,7 +55,7 @@ namespace CampTrack.Views
             catch (Exception ex)
             {
                 App.LogMsg(ex.ToString());
-                Utilities.DisplayOk(ex.ToString());
+                Utilities.DisplayOk(ex.ToString(), "");
             }
             finally
             {
@@ -387,7 +387,7 @@ namespace CampTrack.Views
             catch (Exception ex)
             {
                 App.LogMsg(ex.ToString());
-                Utilities.DisplayOk(ex.ToString());
+                Utilities.DisplayOk(ex.ToString(), "");
             }
             finally
             {

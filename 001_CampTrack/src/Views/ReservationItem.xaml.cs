@@ -1,6 +1,5 @@
 using System;
 using CampTrack.ViewModels;
-using CampTrack.Interfaces;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

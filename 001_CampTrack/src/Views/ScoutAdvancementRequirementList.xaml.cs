@@ -1,7 +1,6 @@
 using CampTrack.ViewModels;
 using CampTrack.Models;
 using CampTrack.Views;
-using CampTrack.Views.Common;
 using System;
 using System.Linq;
 using Xamarin.Forms;

@@ -172,7 +172,7 @@ namespace CampTrack.Views
             if (Device.RuntimePlatform == "UWP")
                 staff.ServerUpdateTime = staff.LastUpdateTime;
 
-		    _ = App.Database.SaveAsync(staff);
+		    App.Database.SaveAsync(staff);
 
             Utilities.SetSignonProperties(staff);
 
