@@ -4,6 +4,8 @@ using Android.Speech.Tts;
 using Java.Util;
 using CampTrack.Droid;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CampTrack.TextToSpeech_Android))]
+
 namespace CampTrack
 {
     public class TextToSpeech_Android : Java.Lang.Object, ITextToSpeech, TextToSpeech.IOnInitListener

@@ -19,6 +19,8 @@ using Path = System.IO.Path;
 
 using Debug = System.Diagnostics.Debug;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CampTrack.Droid.FileHelper))]
+
 
 
 namespace CampTrack.Droid
@@ -150,18 +152,84 @@ namespace CampTrack.Droid
         }
 
 
+        /// <summary>
+        /// One list of cells a line. Quoted cells may hold commas, line breaks and doubled quotes;
+        /// a line starting with "*" is a comment kept as one cell. Null when the stream can't be read.
+        /// </summary>
         public List<List<string>> LoadCsv(Stream filestream)
         {
+            string text;
+            try
+            {
+                text = new StreamReader(filestream).ReadToEnd();
+            }
+            catch (Exception ex)
+            {
+                LogMsg(ex.ToString());
+                return null;
+            }
 
-
-            return null;
-
+            List<List<string>> rows = new List<List<string>>();
+            List<string> row = new List<string>();
+            System.Text.StringBuilder cell = new System.Text.StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (quoted)
+                {
+                    if (c != '"')
+                        cell.Append(c);
+                    else if (i + 1 < text.Length && text[i + 1] == '"')
+                        cell.Append(text[++i]);
+                    else
+                        quoted = false;
+                }
+                else if (c == '*' && row.Count == 0 && cell.Length == 0)
+                {
+                    int end = text.IndexOfAny(new[] { '\r', '\n' }, i);
+                    cell.Append(end < 0 ? text.Substring(i) : text.Substring(i, end - i));
+                    i = (end < 0 ? text.Length : end) - 1;
+                }
+                else if (c == '"')
+                    quoted = true;
+                else if (c == ',')
+                {
+                    row.Add(cell.ToString());
+                    cell.Clear();
+                }
+                else if (c == '\r' || c == '\n')
+                {
+                    if (c == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
+                        i++;
+                    row.Add(cell.ToString());
+                    rows.Add(row);
+                    row = new List<string>();
+                    cell.Clear();
+                }
+                else
+                    cell.Append(c);
+            }
+            if (row.Count > 0 || cell.Length > 0)
+            {
+                row.Add(cell.ToString());
+                rows.Add(row);
+            }
+            return rows;
         }
 
+        /// <summary>
+        /// Writes the text to the file in external storage, beside the log, and returns its path.
+        /// </summary>
         public async Task<string> SaveFile(string filedata, string filename)
         {
-            await Task.Yield();
-            return string.Empty;
+            string path = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, filename);
+            using (StreamWriter writer = new StreamWriter(path))
+            {
+                await writer.WriteAsync(filedata);
+            }
+            Android.Media.MediaScannerConnection.ScanFile(Android.App.Application.Context, new string[] { path }, null, null);
+            return path;
         }
 
 

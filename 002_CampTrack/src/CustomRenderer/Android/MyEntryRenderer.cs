@@ -3,6 +3,8 @@ using CampTrack.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CampTrack.Views.ViewHelpers.MyEntry), typeof(CustomRenderer.Android.MyEntryRenderer))]
+
 namespace CustomRenderer.Android
 {
     class MyEntryRenderer : EntryRenderer
