@@ -153,8 +153,9 @@ namespace CampTrack.Droid
 
 
         /// <summary>
-        /// One list of cells a line. Quoted cells may hold commas, line breaks and doubled quotes;
-        /// a line starting with "*" is a comment kept as one cell. Null when the stream can't be read.
+        /// One list of cells a line. Quoted cells may hold commas, line breaks and doubled quotes,
+        /// a quote inside an unquoted cell is kept, and a line starting with "*" is a comment kept
+        /// as one cell. Null when the stream can't be read.
         /// </summary>
         public List<List<string>> LoadCsv(Stream filestream)
         {
@@ -191,7 +192,7 @@ namespace CampTrack.Droid
                     cell.Append(end < 0 ? text.Substring(i) : text.Substring(i, end - i));
                     i = (end < 0 ? text.Length : end) - 1;
                 }
-                else if (c == '"')
+                else if (c == '"' && cell.Length == 0)
                     quoted = true;
                 else if (c == ',')
                 {
