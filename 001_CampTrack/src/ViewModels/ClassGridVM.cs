@@ -161,7 +161,9 @@ namespace CampTrack.ViewModels
             foreach (var sal in ScoutAdvancements.Where((sal) => sal.Id == saj.Id))
             {
                 // Returning right after Remove keeps the enumerator from advancing over the
-                // changed list, which would throw.
+                // changed list, which would throw. The scout's requirement list goes too, so the
+                // lists stay in step with the grid rows.
+                ScoutAdvancementRequirements.RemoveAt(ScoutAdvancements.IndexOf(saj));
                 ScoutAdvancements.Remove(saj);
                 return;
             }

@@ -1249,6 +1249,11 @@ namespace CampTrack.Views
                 {
                     child.ClassId = dropPrefix + (int.Parse(child.ClassId.Substring(1)) - 1).ToString();
                 }
+                else if (child.ClassId != null)
+                {
+                    // Fee and Pre Reqs cells carry their row as ClassId for the tap handlers.
+                    child.ClassId = Grid.GetRow(child).ToString();
+                }
             }
             // After shifting, the last row definition is the one left empty, so it is the one
             // removed rather than the dropped row's own definition.

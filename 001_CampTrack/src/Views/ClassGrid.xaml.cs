@@ -737,6 +737,11 @@ namespace CampTrack.Views
 					{
 						child.ClassId = "R" + (int.Parse(child.ClassId.Substring(1)) - 1).ToString();
 					}
+					else if (child.BindingContext is ScoutAdvancement)
+					{
+						// The fee cell's ClassId is its row, read by OnFeeButtonTap.
+						child.ClassId = (rNo - 1).ToString();
+					}
 				}
 			}
 
@@ -820,7 +825,8 @@ namespace CampTrack.Views
 						//sarRequirement cell
 						var l = (Label)v;
 
-						if (l.Text != "☑")
+						// Fee cells carry their row as ClassId, so only requirement cells are tapped.
+						if (l.Text != "☑" && l.BindingContext is ScoutAdvancementRequirement)
 						{
 							OnSarButtonTap(l, e);
 						}
