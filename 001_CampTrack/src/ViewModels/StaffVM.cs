@@ -463,11 +463,14 @@ namespace CampTrack.ViewModels
 
             try
             {
-                // Not awaited, so a unique-name failure during the save is not caught here.
+                // SaveAsync waits, so a unique-name failure lands in the catch.
                 App.Database.SaveAsync(s);
             }
             catch 
             {
+                // Undo the new Id and the hash, so the next Save inserts the row again.
+                if (_isNew) s.Id = null;
+                s.Password = this.ReEnter;
                 Utilities.DisplayOk("Name already in use; Names must be unique", string.Empty);
                 return;
             }            
