@@ -27,7 +27,7 @@ namespace CampTrack.Tests
 
         public static string NewStorage() => Directory.CreateTempSubdirectory("camptrack-test-").FullName;
 
-        static string Configuration => new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
+        public static string Configuration => new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
 
         static string FindRoot()
         {
@@ -81,6 +81,45 @@ namespace CampTrack.Tests
             Type("Entry Name:", name);
             Type("Entry Password:", password);
             return Do("tap Continue");
+        }
+
+        /// <summary>
+        /// An office start signed on as setup, with each (type, csv) file imported in turn through
+        /// Setup → Import (Yes to "Continue?"); ends on the main menu.
+        /// </summary>
+        public static DeviceScreen Office(string storage, params (string Type, string Csv)[] files)
+        {
+            var office = new DeviceScreen(storage, "UWP");
+            office.Do("tap Sign On");
+            office.SignOn("setup", "setup");
+            if (files.Length == 0)
+                return office;
+            office.Do("tap Setup");
+            office.Do("tap Import");
+            foreach (var (type, csv) in files)
+            {
+                string done = office.Import(storage, type, csv);
+                if (done.Contains("Continue?"))
+                    done = office.Do("answer Yes");
+                Assert.Contains("Alert: Statistics: | Imported", done);
+                office.Do("answer OK");
+            }
+            office.Do("back");
+            office.Do("back");
+            return office;
+        }
+
+        /// <summary>On the Import page: writes the file, picks it, its type and Week 1, and taps Import Data.</summary>
+        public string Import(string dir, string type, string csv)
+        {
+            string path = Path.Combine(dir, type + ".csv");
+            File.WriteAllText(path, csv);
+            Do("tap Select File");
+            Do("answer " + path);
+            Do("pick " + Id("Picker File Type") + " " + type);
+            if (type != "Setup")
+                Do("pick " + Id("Picker Week") + " Week 1");
+            return Do("tap Import Data");
         }
 
         public void Dispose()

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace CampTrack.Tests
@@ -40,37 +41,9 @@ namespace CampTrack.Tests
         /// <summary>Office start signed on as setup, with the given files imported in turn; ends on the main menu.</summary>
         static DeviceScreen Office(out string dir, params string[] csvs)
         {
-            dir = DeviceScreen.NewStorage();
-            var office = new DeviceScreen(dir, "UWP");
-            office.Do("tap Sign On");
-            office.SignOn("setup", "setup");
-            office.Do("tap Setup");
-            office.Do("tap Import");
             string[] types = { "Setup", "Roster", "Classes" };
-            for (int i = 0; i < csvs.Length; i++)
-            {
-                string done = Import(office, dir, csvs[i], types[i]);
-                if (done.Contains("Continue?"))
-                    done = office.Do("answer Yes");
-                Assert.Contains("Alert: Statistics: | Imported", done);
-                office.Do("answer OK");
-            }
-            office.Do("back");
-            office.Do("back");
-            return office;
-        }
-
-        /// <summary>On the Import page: writes the file, picks it, its type and Week 1, and taps Import Data.</summary>
-        static string Import(DeviceScreen office, string dir, string csv, string type)
-        {
-            string path = Path.Combine(dir, type + ".csv");
-            File.WriteAllText(path, csv);
-            office.Do("tap Select File");
-            office.Do("answer " + path);
-            office.Do("pick " + office.Id("Picker File Type") + " " + type);
-            if (type != "Setup")
-                office.Do("pick " + office.Id("Picker Week") + " Week 1");
-            return office.Do("tap Import Data");
+            dir = DeviceScreen.NewStorage();
+            return DeviceScreen.Office(dir, csvs.Select((csv, i) => (types[i], csv)).ToArray());
         }
 
         [Fact]
@@ -129,7 +102,7 @@ namespace CampTrack.Tests
             using var office = Office(out string dir, SetupCsv, RosterCsv);
             office.Do("tap Setup");
             office.Do("tap Import");
-            Assert.Contains("Alert: Continue? | Will skip unknown advancements: Basketweaving.", Import(office, dir, ClassesCsv, "Classes"));
+            Assert.Contains("Alert: Continue? | Will skip unknown advancements: Basketweaving.", office.Import(dir, "Classes", ClassesCsv));
             Assert.Contains("3 Advancements\n6 Advancement Requirements", office.Do("answer Yes"));
             office.Do("answer OK");
             office.Do("back");
@@ -208,10 +181,10 @@ namespace CampTrack.Tests
             Assert.Contains("Alert: File Selection is required", office.Do("tap Import Data"));
             office.Do("answer OK");
             Assert.Contains("Alert: Error creating data | Object reference not set to an instance of an object.",
-                Import(office, dir, RosterCsv.Replace(",North,", ",South,"), "Roster"));
+                office.Import(dir, "Roster", RosterCsv.Replace(",North,", ",South,")));
             office.Do("answer OK");
             // Nothing of the failed roster was kept: the right file imports without a duplicate.
-            Assert.Contains("2 Troops\n3 Scouts", Import(office, dir, RosterCsv, "Roster"));
+            Assert.Contains("2 Troops\n3 Scouts", office.Import(dir, "Roster", RosterCsv));
         }
     }
 }

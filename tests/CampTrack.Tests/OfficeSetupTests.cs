@@ -35,15 +35,11 @@ Row,,Alex,Alex,Kim,pw2,Program Area Director
         static DeviceScreen Office(bool data = false, string storage = null)
         {
             storage ??= DeviceScreen.NewStorage();
-            var office = new DeviceScreen(storage, "UWP");
-            office.Do("tap Sign On");
-            office.SignOn("setup", "setup");
+            var office = DeviceScreen.Office(storage);
             if (data)
             {
-                string file = Path.Combine(storage, "setup.csv");
-                File.WriteAllText(file, SetupCsv);
-                Run(office, "tap Setup", "tap Import", "tap Select File", "answer " + file, "pick Picker File Type:|Setup", "tap Import Data");
-                Assert.Contains("2 Staffs", office.Last);
+                Run(office, "tap Setup", "tap Import");
+                Assert.Contains("2 Staffs", office.Import(storage, "Setup", SetupCsv));
                 Run(office, "answer OK", "tap Cancel", "back");
             }
             return office;

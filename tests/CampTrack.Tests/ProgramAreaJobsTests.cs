@@ -65,26 +65,8 @@ namespace CampTrack.Tests
         /// <summary>Office start: sign on, import setup, roster and classes, pick the area.</summary>
         static string BuildOffice()
         {
-            string storage = DeviceScreen.NewStorage(), csv = DeviceScreen.NewStorage();
-            using var office = new DeviceScreen(storage, "UWP");
-            office.Do("tap Sign On");
-            office.SignOn("setup", "setup");
-            office.Do("tap Setup");
-            office.Do("tap Import");
-            foreach (var (type, text) in new[] { ("Setup", SetupCsv), ("Roster", RosterCsv), ("Classes", ClassesCsv) })
-            {
-                string file = Path.Combine(csv, type + ".csv");
-                File.WriteAllText(file, text + "\n");
-                office.Do("tap Select File");
-                office.Do("answer " + file);
-                office.Do("pick " + office.Id("Picker File Type") + " " + type);
-                if (type != "Setup")
-                    office.Do("pick " + office.Id("Picker Week") + " Week 1");
-                Assert.Contains("Alert: Statistics:", office.Do("tap Import Data"));
-                office.Do("answer OK");
-            }
-            office.Do("back");
-            office.Do("back");
+            string storage = DeviceScreen.NewStorage();
+            using var office = DeviceScreen.Office(storage, ("Setup", SetupCsv), ("Roster", RosterCsv), ("Classes", ClassesCsv));
             office.Do("tap Program Areas");
             office.Do("tap Change Program Area");
             office.Do("pick " + office.Id("Picker New Program Area") + " North Shooting Sports");

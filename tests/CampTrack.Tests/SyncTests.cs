@@ -22,35 +22,19 @@ namespace CampTrack.Tests
         DeviceScreen Office()
         {
             string storage = DeviceScreen.NewStorage();
-            File.WriteAllText(Path.Combine(storage, "setup.csv"), "Table,Camp,Name,Director\nRow,,Main,Jane\n" +
+            string setup = "Table,Camp,Name,Director\nRow,,Main,Jane\n" +
                 "Table,Week,Name,StartDate,EndDate\nRow,,Week 1,2025-06-01,2025-06-07\nTable,ProgramArea,Name,Camp\nRow,,Archery,Main\n" +
                 "Table,Staff,Name,FirstName,LastName,Password,Role\nRow,,Robin,Robin,Hood,arrow,Program Area Director\n" +
                 "Table,Advancement,Name,Revision,HasFee\nRow,,Archery,2024,0\n" +
                 "Table,AdvancementRequirement,Name,Advancement,IsOfferedAtCamp,NumberNeeded,Title\nRow,,1,Archery,1,0,Safety\nRow,,2,Archery,1,0,Shooting\n" +
                 "Table,ProgramAreaClass,Name,ProgramArea,Advancement,Time1Day\nRow,,Main Archery Archery A,Main Archery,Archery,Mon\n" +
-                "Table,ProgramAreaAdvancement,ProgramArea,Advancement\nRow,,Main Archery,Archery\n");
-            File.WriteAllText(Path.Combine(storage, "roster.csv"), "Week,Camp,Troop,Council,Troop Email,Last Name,First Name,Youth\n" +
-                "1,Main,101,Blue Lake,a@b.org,Smith,Sam,Youth\n1,Main,101,Blue Lake,a@b.org,Jones,Jo,Youth\n");
-            File.WriteAllText(Path.Combine(storage, "classes.csv"), "Week,Camp,Troop,Council,Last Name,First Name,Block,Area,Badge\n" +
-                "1,Main,101,Blue Lake,Smith,Sam,A,Archery,Archery\n1,Main,101,Blue Lake,Jones,Jo,A,Archery,Archery\n");
-            var office = new DeviceScreen(storage, "UWP");
-            office.Do("tap Sign On");
-            office.SignOn("setup", "setup");
-            office.Do("tap Setup");
-            office.Do("tap Import");
-            foreach (string file in new[] { "Setup", "Roster", "Classes" })
-            {
-                office.Do("tap Select File");
-                office.Do("answer " + Path.Combine(storage, file.ToLower() + ".csv"));
-                office.Do("pick " + office.Id("Picker File Type") + " " + file);
-                if (file != "Setup")
-                    office.Do("pick " + office.Id("Picker Week") + " Week 1");
-                Assert.Contains("Alert: Statistics:", office.Do("tap Import Data"));
-                office.Do("answer OK");
-            }
-            office.Do("back");
-            office.Do("back");
-            server = DeviceScreen.Run(Path.Combine(DeviceScreen.Root, "stubs/CampServer/bin", new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name,
+                "Table,ProgramAreaAdvancement,ProgramArea,Advancement\nRow,,Main Archery,Archery\n";
+            string roster = "Week,Camp,Troop,Council,Troop Email,Last Name,First Name,Youth\n" +
+                "1,Main,101,Blue Lake,a@b.org,Smith,Sam,Youth\n1,Main,101,Blue Lake,a@b.org,Jones,Jo,Youth\n";
+            string classes = "Week,Camp,Troop,Council,Last Name,First Name,Block,Area,Badge\n" +
+                "1,Main,101,Blue Lake,Smith,Sam,A,Archery,Archery\n1,Main,101,Blue Lake,Jones,Jo,A,Archery,Archery\n";
+            var office = DeviceScreen.Office(storage, ("Setup", setup), ("Roster", roster), ("Classes", classes));
+            server = DeviceScreen.Run(Path.Combine(DeviceScreen.Root, "stubs/CampServer/bin", DeviceScreen.Configuration,
                 "net10.0/CampServer.dll"), "--db", Path.Combine(storage, "CampTrackSQLite.db3"));
             Assert.Contains("listening", server.StandardOutput.ReadLine());
             _ = server.StandardOutput.ReadToEndAsync();
