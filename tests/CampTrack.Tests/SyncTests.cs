@@ -131,6 +131,19 @@ namespace CampTrack.Tests
             Assert.Matches(@"Row 1: Jo Jones \| \[\d+\] ☐ \(tap\) \| \[\d+\] ☑", tablet.Do("tap Main Archery Archery A"));
             office.Do("tap Sam Smith");
             Assert.Matches(@"1 \| Safety \| [^|]+ \| Robin Hood \| Image: check.png", office.Last);
+            // A Synchronize left unfinished at phase 1 must not hide a new tablet's load: its synch brings the class.
+            tablet.Do("back");
+            tablet.Do("back");
+            tablet.Do("tap Synchronize");
+            tablet.Do("tap Continue");
+            using var next = InitializePage("127.0.0.1");
+            Load(next);
+            next.Do("answer OK");
+            next.Do("back");
+            Assert.Contains("1 Program Area Classes.", Synchronize(next));
+            next.Do("answer OK");
+            next.Do("tap Class Advancement");
+            Assert.Matches(@"Row 2: Sam Smith \| \[\d+\] ☑", next.Do("tap Main Archery Archery A"));
         }
 
         [Fact]
