@@ -73,6 +73,15 @@ namespace CampTrack.Tests
             return phase1 + tablet.Do("answer OK");
         }
 
+        /// <summary>Load, back on the program-area menu, and Synchronize: the two phases' screens.</summary>
+        static string LoadAndSynchronize(DeviceScreen tablet)
+        {
+            Load(tablet);
+            tablet.Do("answer OK");
+            tablet.Do("back");
+            return Synchronize(tablet);
+        }
+
         [Fact]
         public void Initialize_tablet_takes_the_office_setup_then_signs_off_for_the_load()
         {
@@ -107,10 +116,7 @@ namespace CampTrack.Tests
         {
             using var office = Office();
             using var tablet = InitializePage("127.0.0.1");
-            Load(tablet);
-            tablet.Do("answer OK");
-            tablet.Do("back");
-            Assert.Contains("1 Program Area Advancements, \n1 Program Area Classes.", Synchronize(tablet).Replace("\r", ""));
+            Assert.Contains("1 Program Area Advancements, \n1 Program Area Classes.", LoadAndSynchronize(tablet).Replace("\r", ""));
             tablet.Do("answer OK");
             // The tablet ticks Sam's Safety; the office ticks Jo's Shooting.
             tablet.Do("tap Class Advancement");
@@ -137,10 +143,7 @@ namespace CampTrack.Tests
             tablet.Do("tap Synchronize");
             tablet.Do("tap Continue");
             using var next = InitializePage("127.0.0.1");
-            Load(next);
-            next.Do("answer OK");
-            next.Do("back");
-            Assert.Contains("1 Program Area Classes.", Synchronize(next));
+            Assert.Contains("1 Program Area Classes.", LoadAndSynchronize(next));
             next.Do("answer OK");
             next.Do("tap Class Advancement");
             Assert.Matches(@"Row 2: Sam Smith \| \[\d+\] ☑", next.Do("tap Main Archery Archery A"));
