@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace CampTrack.Tests
@@ -112,6 +113,32 @@ namespace CampTrack.Tests
             Assert.DoesNotContain("H2", classes);
             office.Do("back");
             Assert.Contains("Row 0: North | Archery | Archery", office.Do("tap Advancements offered by Area"));
+        }
+
+        [Fact]
+        public void Roster_import_without_the_optional_Council_column_keys_the_troops_by_number()
+        {
+            using var office = Office(out _, SetupCsv, "Week,Camp,Troop,Troop Email,Last Name,First Name\n1,North,12,a@t12.org,Jones,Bob\n");
+            office.Do("tap Troops, Scouts, Advancements");
+            Assert.Contains("Row 0: 12 | Bob Jones", office.Do("tap All Scouts"));
+        }
+
+        [Fact]
+        public void Report_needs_count_only_the_children_of_a_counted_requirement_not_requirement_10()
+        {
+            string climbing = "Table,Advancement,Name,Revision,HasFee\nAdvancement,,Climbing,2024,0\n" +
+                "Table,AdvancementRequirement,Name,Advancement,IsOfferedAtCamp,NumberNeeded,Title\n" +
+                "AdvancementRequirement,,1,Climbing,1,2,Do two\nAdvancementRequirement,,1.a,Climbing,1,0,Knots\nAdvancementRequirement,,1.b,Climbing,1,0,Belay\n" +
+                string.Concat(Enumerable.Range(2, 9).Select(n => "AdvancementRequirement,," + n + ",Climbing,1,0,Step " + n + "\n"));
+            using var office = Office(out _, SetupCsv + climbing, RosterCsv, ClassesCsv.Replace("B,Nature,Basketweaving", "B,Archery,Climbing"));
+            office.Do("tap Troops, Scouts, Advancements");
+            office.Do("tap Scout Advancements");
+            office.Do("tap Climbing");
+            office.Do("toggle " + Regex.Match(office.Last, @"1\.a \| Knots .*\[(\d+)\] Switch").Groups[1].Value);
+            office.Do("back");
+            office.Do("back");
+            office.Do("tap Reporting");
+            Assert.Contains("7 PtA | Dan Diaz | Climbing | 1.a | 1.b,10,2-9 |", office.Do("tap Produce Report"));
         }
 
         [Fact]

@@ -110,6 +110,10 @@ Row,,Alex,Alex,Kim,pw2,Program Area Director
             Run(office, "tap Staff", "tap Add Staff", "type Entry Name:|Casey", "type Entry FirstName:|Casey", "type Entry LastName:|Doe",
                 "type Entry Password:|pw3", "type Entry Re-Enter:|pw3", "pick Picker Permission Level:|Camp Director", "tap Save");
             Assert.Contains("Alert: You cannot raise premission level above your own", office.Last);
+            // Nor lower Setup (50) to his own level and give it his password.
+            Run(office, "answer OK", "tap Cancel", "tap Setup", "pick Picker Permission Level:|Program Area Director",
+                "type Entry Password:|mine", "type Entry Re-Enter:|mine", "tap Save");
+            Assert.Contains("Alert: Your permission level is not high enough to update this entry", office.Last);
             Run(office, "answer OK", "tap Cancel", "back", "tap Sign Off/On");
             office.SignOn("setup", "setup");
             string menu = Run(office, "tap Staff", "tap Setup", "tap Flag this Staff as Deleted", "back", "back");

@@ -234,6 +234,29 @@ namespace CampTrack.Tests
             tablet.Do("pick " + tablet.Id("Picker Scout") + " Dan Davis");
             tablet.Do("pick " + tablet.Id("Picker Advancement") + " Rifle Shooting");
             Assert.Contains("Dan Davis | Rifle Shooting", tablet.Do("tap Save"));
+            // A link whose class was flagged deleted is refused with a message.
+            tablet.Do("back");
+            tablet.Do("tap Setup");
+            tablet.Do("tap Classes");
+            tablet.Do("tap North Shooting Sports Rifle Shooting B");
+            tablet.Do("tap Flag this Class as Deleted");
+            tablet.Do("back");
+            tablet.Do("back");
+            tablet.Do("tap Scout Advancement List");
+            tablet.Do("tap Cal Clark");
+            Assert.Contains("Alert: Selected class is for wrong advancement", tablet.Do("tap Save"));
+            tablet.Do("answer OK");
+            tablet.Do("tap Cancel");
+            // Cora (CIT) may not save advancements: her tick is turned back and nothing is stored.
+            tablet.Do("back");
+            tablet.Do("tap Sign Off/On");
+            tablet.SignOn("cora", "cit1");
+            tablet.Do("tap Scout Advancement List");
+            tablet.Do("tap Ben Brown");
+            tablet.Do("toggle " + Ids(tablet, "Safety").Last());
+            tablet.Do("back");
+            tablet.Do("tap Ben Brown");
+            Assert.DoesNotContain("Cora", Row(tablet, "Safety"));
         }
 
         [Fact]

@@ -150,6 +150,44 @@ namespace CampTrack.Tests
         }
 
         [Fact]
+        public void A_push_the_server_refuses_is_reported_and_sent_again_by_the_next_synchronize()
+        {
+            using var office = Office();
+            using var tablet = InitializePage("127.0.0.1");
+            LoadAndSynchronize(tablet);
+            tablet.Do("answer OK");
+            // The tablet renames Robin to Casey; between the phases the office adds its own Casey.
+            tablet.Do("tap Setup");
+            tablet.Do("tap Staff");
+            tablet.Do("tap Robin");
+            tablet.Type("Entry Name:", "Casey");
+            tablet.Do("tap Save");
+            tablet.Do("back");
+            tablet.Do("back");
+            string lastSynch = Regex.Match(tablet.Do("tap Synchronize"), @"Last Synch \| .*").Value;
+            tablet.Do("tap Continue");
+            office.Do("tap Setup");
+            office.Do("tap Staff");
+            office.Do("tap Add Staff");
+            foreach (string entry in new[] { "Name:", "FirstName:", "LastName:", "Password:", "Re-Enter:" })
+                office.Type("Entry " + entry, "Casey");
+            office.Do("pick " + office.Id("Picker Permission Level") + " CIT");
+            office.Do("tap Save");
+            Assert.Contains("Alert: Tablet Synchronization failed: | Post failed: Internal Server Error", tablet.Do("answer OK"));
+            Assert.Contains(lastSynch, tablet.Do("answer OK"));
+            // Renamed once more, the staff member goes with the next synch.
+            tablet.Do("tap Cancel");
+            tablet.Do("tap Setup");
+            tablet.Do("tap Staff");
+            tablet.Do("tap Casey");
+            tablet.Type("Entry Name:", "Robbie");
+            tablet.Do("tap Save");
+            tablet.Do("back");
+            tablet.Do("back");
+            Assert.Contains("Phase 2 (push updates to server) complete: \n1 Staffs.", Synchronize(tablet).Replace("\r", ""));
+        }
+
+        [Fact]
         public void A_three_part_address_and_a_stopped_server_only_give_alerts()
         {
             using var tablet = InitializePage("127.0.0");

@@ -713,20 +713,20 @@ namespace CampTrack.Helpers
 					}
 
 					string troopName = BuildTroopName(row, colTroop, colCouncil);
+					// Without the Council column every troop's council is empty.
+					string council = colCouncil == -1 ? string.Empty : row[colCouncil];
 					// Different council names that abbreviate to the same troop key would merge
 					// troops, so the import stops.
 					if (troopSanityCheck.ContainsKey(troopName))
 					{
-						// This comparison indexes the Council column directly, so it throws if
-						// that column is absent.
-						if (row[colCouncil] != troopSanityCheck[troopName])
+						if (council != troopSanityCheck[troopName])
 						{
 							return "Two troops have same abbreviation: " + troopName;
 						}
 					}
 					else
 					{
-						troopSanityCheck.Add(troopName, row[colCouncil]);
+						troopSanityCheck.Add(troopName, council);
 					}
 
 					// Sanity check unique scout names
@@ -780,28 +780,29 @@ namespace CampTrack.Helpers
 
 					// These council variants are folded into one council before the troop key is
 					// built. This happens only in the import pass, not the check above.
-					if (row[colCouncil] == "North East Illinois Aptakisic")
+					string council = colCouncil == -1 ? string.Empty : row[colCouncil];
+					if (council == "North East Illinois Aptakisic")
 					{
-						row[colCouncil] = "North East Illinois";
+						row[colCouncil] = council = "North East Illinois";
 					}
-					if (row[colCouncil] == "North East Illinois North Star")
+					if (council == "North East Illinois North Star")
 					{
-						row[colCouncil] = "North East Illinois";
+						row[colCouncil] = council = "North East Illinois";
 					}
-					if (row[colCouncil] == "North East Illinois Potawatomi")
+					if (council == "North East Illinois Potawatomi")
 					{
-						row[colCouncil] = "North East Illinois";
+						row[colCouncil] = council = "North East Illinois";
 					}
-					if (row[colCouncil] == "North East Illinois Provisional")
+					if (council == "North East Illinois Provisional")
 					{
-						row[colCouncil] = "North East Illinois";
+						row[colCouncil] = council = "North East Illinois";
 					}
 					string troopName = BuildTroopName(row, colTroop, colCouncil);
 
                     vm.CurrentTable = troopName;
                     vm.OnViewChanged();
 
-                    if (troopSanityCheck.ContainsKey(troopName) && row[colCouncil] != troopSanityCheck[troopName])
+                    if (troopSanityCheck.ContainsKey(troopName) && council != troopSanityCheck[troopName])
 					{
 						return "Two troops have same abbreviation: " + troopName;
 					}
@@ -851,7 +852,7 @@ namespace CampTrack.Helpers
 						}
 						troopCount ++;
 						troopRef.Add(troopName, t.Id);
-						troopSanityCheck.Add(troopName, row[colCouncil]);
+						troopSanityCheck.Add(troopName, council);
 					}
 
 					// Only enroll scouts that are kids

@@ -599,8 +599,8 @@ namespace CampTrack.Helpers
 
                 for (int i = 0; i < notcomplete.Count; i++)
                 {
-                    // An item with a count rule looks at its direct children, those with no
-                    // further dot after its name plus one character.
+                    // An item with a count rule looks at its direct children, those named after it
+                    // and a dot with no further dot.
                     if (notcomplete[i].NumberNeeded != 0)
                     {
                         string key = notcomplete[i].Name;
@@ -609,7 +609,7 @@ namespace CampTrack.Helpers
                         bool complt = false;
                         for (int k = notcomplete[i].SarIdx + 1; k < sar.Count; k++)
                         {
-                            if (!sar[k].Name.StartsWith(key) || sar[k].Name.Substring(len).Contains("."))
+                            if (!sar[k].Name.StartsWith(key + ".") || sar[k].Name.Substring(len).Contains("."))
                             {
                                 continue;
                             }
@@ -628,7 +628,7 @@ namespace CampTrack.Helpers
                             // Need to re-add remaining elements;
                             for (int k = notcomplete[i].SarIdx + 1; k < sar.Count; k++)
                             {
-                                if (!sar[k].Name.StartsWith(key) || sar[k].Name.Substring(len).Contains("."))
+                                if (!sar[k].Name.StartsWith(key + ".") || sar[k].Name.Substring(len).Contains("."))
                                 {
                                     continue;
                                 }

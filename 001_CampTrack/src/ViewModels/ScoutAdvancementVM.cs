@@ -277,9 +277,8 @@ namespace CampTrack.ViewModels
 
         public string GetClassAdvancement(string classKey)
         {
-            // FirstOrDefault returns null for an unknown class key, and reading Advancement on it
-            // then throws.
-            return _programAreaClasses.FirstOrDefault(c => c.Id == classKey).Advancement;
+            // An unknown class key (not an active class) gives null, which matches no advancement.
+            return _programAreaClasses.FirstOrDefault(c => c.Id == classKey)?.Advancement;
         }
 
 

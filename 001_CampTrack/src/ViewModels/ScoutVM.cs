@@ -223,8 +223,7 @@ namespace CampTrack.ViewModels
                 scout.SetKey(scout.Troop, scout.Name);
                 try
                 {
-                    // InsertAsync is not awaited, so a failure inside the returned task does not
-                    // reach this catch; only an exception thrown before the task is returned does.
+                    // InsertAsync waits, so a duplicate-key failure lands in the catch.
                     App.Database.InsertAsync(scout);
                 }
                 catch

@@ -432,8 +432,9 @@ namespace CampTrack.ViewModels
                 return;
             }
 
-            // Also blocks editing any record whose level is above the editor's, even unchanged.
-            if (s.PermissionLevel > usersPermissionLevel)
+            // Also blocks editing any record whose stored level is above the editor's, even when
+            // the edit lowers it.
+            if (originalPermissionLevel > usersPermissionLevel)
             {
                 Utilities.DisplayOk("Your permission level is not high enough to update this entry", string.Empty);
                 return;

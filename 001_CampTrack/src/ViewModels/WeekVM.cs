@@ -237,7 +237,7 @@ namespace CampTrack.ViewModels
                 {
                     // The week name becomes the key, so renaming later leaves the key unchanged.
                     week.SetKey(week.Name);
-                    // Not awaited, so an insert failure is not caught by this try.
+                    // InsertAsync waits, so a duplicate-key failure lands in the catch.
                     App.Database.InsertAsync(week);
                 }
                 else

@@ -36,7 +36,7 @@ namespace CampTrack.Views
             await Task.Yield();
         }
 
-        void OnSortClickedCol(object sender, EventArgs e)
+        async void OnSortClickedCol(object sender, EventArgs e)
         {
             // Ignores taps while a sort is running. The finally block always clears the flag, even
             // when the sort throws.
@@ -44,7 +44,7 @@ namespace CampTrack.Views
             _isBusy = true;
             try
             {
-                SortClickedCol(sender, e);
+                await SortClickedCol(sender, e);
             }
             catch (Exception ex)
             {
@@ -57,7 +57,7 @@ namespace CampTrack.Views
             }
         }
 
-        async void SortClickedCol(object sender, EventArgs e)
+        async Task SortClickedCol(object sender, EventArgs e)
         {
             var vm = this.BindingContext as ReportVM;
             // The first letter of the button text selects the sort, so "Troop", "Scout", "Last"

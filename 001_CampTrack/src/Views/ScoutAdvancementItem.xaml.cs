@@ -59,13 +59,13 @@ namespace CampTrack.Views {
 
         public void OnFlagComplete(object sender, ToggledEventArgs e) {
             ScoutAdvancementVM item = (ScoutAdvancementVM)BindingContext;
-            // Staff who cannot save get the switch turned back off, but processing still continues
-            // into the save below.
+            // Staff who cannot save get the switch turned back off, and nothing is saved.
             if (!item.CanSave) {
                 ((Switch)sender).IsToggled = false;
+                return;
             }
-            // IsBusy stops re-entry: resetting the switch above raises Toggled again, and this
-            // guard makes that second event return early.
+            // IsBusy stops re-entry while a toggle is being saved; the Toggled that the reset above
+            // raises returns at the permission check.
             if (item.IsBusy)
                 return;
 

@@ -62,18 +62,17 @@ namespace CampTrack.Views
         }
 
         /// <summary>
-        /// The busy flag blocks a second sort while one is running. Because SortClickedCol is async
-        /// void, the flag covers only its synchronous part, up to the yield. That part includes the
-        /// query and the list reassignment.
+        /// The busy flag blocks a second sort while one is running. SortClickedCol is awaited, so the
+        /// flag covers the whole sort, and a failing query lands in the catch.
         /// </summary>
-        void OnSortClickedCol(object sender, EventArgs e)
+        async void OnSortClickedCol(object sender, EventArgs e)
         {
             if (_isBusy) return;
             _isBusy = true;
 
             try
             {
-                SortClickedCol(sender, e);
+                await SortClickedCol(sender, e);
             }
             catch (Exception caught)
             {
@@ -86,7 +85,7 @@ namespace CampTrack.Views
             }
         }
 
-        async void SortClickedCol(object sender, EventArgs e)
+        async Task SortClickedCol(object sender, EventArgs e)
         {
             string weekKey = App.GetWeekKey();
 

@@ -29,7 +29,7 @@ namespace CampTrack.Views
             await Task.Yield();
         }
 
-        void OnSortClickedCol(object sender, EventArgs e)
+        async void OnSortClickedCol(object sender, EventArgs e)
         {
             // A click that arrives while a sort is still running is ignored.
             if (this._isBusy)
@@ -39,9 +39,9 @@ namespace CampTrack.Views
             this._isBusy = true;
             try
             {
-                // This runs synchronously up to its first await, so the new list is already
-                // assigned before the finally block clears the flag.
-                this.SortClickedCol(sender, e);
+                // Awaited, so the new list is assigned before the finally block clears the flag
+                // and a failing query lands in the catch.
+                await this.SortClickedCol(sender, e);
                 return;
             }
             catch (Exception ex)
@@ -56,7 +56,7 @@ namespace CampTrack.Views
             }
         }
 
-        async void SortClickedCol(object sender, EventArgs e)
+        async Task SortClickedCol(object sender, EventArgs e)
         {
             string weekStart = App.GetWeekKey();
             // The first letter of the header button's text picks the sort: "Troop" gives T,

@@ -476,6 +476,17 @@ public partial class SynchToServer : ContentPage
                     sendRetCode = SendRowsToServer(vm, vm.IpAddress, resultRows, DbTable.Troop);
                 }
 
+                // A failed push leaves the last synch time as it was, so the next synch sends the
+                // rows again.
+                if (sendRetCode != string.Empty)
+                {
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        DisplayAlert("Tablet Synchronization failed:", sendRetCode, "OK");
+                    });
+                    return;
+                }
+
                 DateTime newLastTime = DateTime.Now;
                 string jsonResult2 = string.Empty;
 
