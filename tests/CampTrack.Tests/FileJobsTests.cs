@@ -164,9 +164,43 @@ namespace CampTrack.Tests
         }
 
         [Fact]
+        public void Class_advancement_moves_a_scout_from_the_other_class_and_stamps_the_move()
+        {
+            using var office = Office(out _, SetupCsv, RosterCsv, ClassesCsv);
+            office.Do("tap Program Areas");
+            office.Do("tap Change Program Area");
+            office.Do("pick " + office.Id("Picker New Program Area") + " North Archery");
+            office.Do("tap Save");
+            office.Do("tap Class Advancement");
+            office.Do("tap North Archery Archery B");
+            office.Do("tap Add Scout");
+            Assert.Contains("Bob Jones", office.Do("tap Bob Jones"));
+            office.Do("back");
+            office.Do("back");
+            office.Do("back");
+            office.Do("tap Troops, Scouts, Advancements");
+            office.Do("tap Scout Advancements");
+            Assert.Contains("-> North Archery Archery B", office.Do("tap Bob Jones"));
+            Assert.Contains("Label: Setup User", office.Last);
+        }
+
+        [Fact]
         public void Csv_and_rtf_reports_are_written_in_the_storage_folder()
         {
             using var office = Office(out string dir, SetupCsv, RosterCsv, ClassesCsv);
+            // The area's camp director, with a name longer than the class roster's columns.
+            office.Do("tap Program Areas");
+            office.Do("tap Change Program Area");
+            office.Do("pick " + office.Id("Picker New Program Area") + " North Archery");
+            office.Do("tap Save");
+            office.Do("back");
+            office.Do("tap Setup");
+            office.Do("tap Staff");
+            office.Do("tap kim");
+            office.Type("Entry LastName:", "Featherstonehaugh-Worthington");
+            office.Do("tap Save");
+            office.Do("back");
+            office.Do("back");
             office.Do("tap Administrative");
             office.Do("tap Reporting");
             office.Do("pick " + office.Id("Picker Output Type") + " Csv");
@@ -179,6 +213,7 @@ namespace CampTrack.Tests
             Assert.StartsWith(@"{\rtf1", rtf);
             Assert.Contains("Camp Lakeside", rtf);
             Assert.Matches("North Archery Archery B +Dan Diaz", rtf);
+            Assert.Contains("Camp Director: Kim Featherstonehaugh-Worthington", rtf);
         }
 
         [Fact]
@@ -212,6 +247,11 @@ namespace CampTrack.Tests
             office.Do("answer OK");
             // Nothing of the failed roster was kept: the right file imports without a duplicate.
             Assert.Contains("2 Troops\n3 Scouts", office.Import(dir, "Roster", RosterCsv));
+            // Picking again and cancelling leaves no file chosen.
+            office.Do("answer OK");
+            office.Do("tap Select File");
+            office.Do("cancel");
+            Assert.Contains("Alert: File Selection is required", office.Do("tap Import Data"));
         }
     }
 }

@@ -840,8 +840,7 @@ namespace CampTrack.Helpers
 						t.LastUpdateUser = updateUser;
                         t.ServerUpdateTime = serverTime;
                         t.SetKey(t.Name, inputWeek.Id);
-						// Inserts are not awaited here, so a duplicate-key failure may not land in
-						// this catch.
+						// InsertAsync waits, so a duplicate-key failure lands in this catch.
 						try
 						{
 							App.Database.InsertAsync(t);

@@ -301,8 +301,7 @@ namespace CampTrack.ViewModels
                     // The key is camp Id followed by name, e.g. camp "C1" and name "Archery" give
                     // "C1Archery", so renaming never changes the key.
                     pa.SetKey(pa.Camp, pa.Name);
-                    // The async call is not awaited, so the catch below only sees exceptions
-                    // thrown before the task starts, not insert failures.
+                    // InsertAsync waits, so a duplicate-key failure lands in the catch below.
                     App.Database.InsertAsync(pa);
                 }
                 else

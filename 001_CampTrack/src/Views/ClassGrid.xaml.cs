@@ -958,6 +958,12 @@ namespace CampTrack.Views
 					{
 						//move scout over from previous class
 						saEx.ProgramAreaClass = cev.ProgramAreaClass;
+						saEx.LastUpdateTime = DateTime.Now;
+						saEx.LastUpdateUser = (string)Application.Current.Properties["STAFF"];
+						if (Device.RuntimePlatform == "UWP")
+						{
+							saEx.ServerUpdateTime = saEx.LastUpdateTime;
+						}
 						//we know the scout is in this scout advancement already
 						brandNew = false;
 						App.Database.SaveAsync(saEx);

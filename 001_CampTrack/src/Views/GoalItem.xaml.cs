@@ -21,6 +21,11 @@ namespace CampTrack.Views
         protected async override void OnAppearing()
         {
 			base.OnAppearing();
+			// Set up once; coming back from another page keeps the type and objectives chosen.
+			if (_tapgr != null)
+			{
+				return;
+			}
 
 			var model = (GoalItemVM)BindingContext;
 

@@ -98,6 +98,7 @@ namespace CampTrack.Views
             // Get a CSV file to read, check if file is read or canceled
             ImportVM vm = (ImportVM)this.BindingContext;
             vm.Filedata = new FileData();
+            vm.FileToImport = String.Empty;
             vm.CrossFileData = CrossFilePicker.Current;
             ImportVM importVM = vm;
             // PickFile returns null when the user cancels. The preview and path updates below skip

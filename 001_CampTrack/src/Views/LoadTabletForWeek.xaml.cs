@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
@@ -199,7 +200,7 @@ namespace CampTrack.Views
                         // with AM/PM, e.g. "07-04-2024 02:05:09 PM".
                         DateTime newLastTime = DateTime.Now;
                         result = string.Empty;
-                        response = await client.GetAsync("http://" + vm.IpAddress + ":8129/SetLastSynch/" + areaKey + "/" + newLastTime.ToString("MM-dd-yyyy hh:mm:ss tt"));
+                        response = await client.GetAsync("http://" + vm.IpAddress + ":8129/SetLastSynch/" + areaKey + "/" + newLastTime.ToString("MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture));
                         if (!response.IsSuccessStatusCode)
                             result = string.Empty;
                         else

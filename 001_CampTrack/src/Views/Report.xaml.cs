@@ -683,9 +683,10 @@ namespace CampTrack.Views
             scoutLen += 2;
             classLen += 2;
 
-            // Unlike the other RTF reports, the header here is padded to the sum of the column
-            // widths.
+            // As in the other RTF reports, the header is padded to 120 characters, so the
+            // director and phone always fit.
             int linelen = troopLen + scoutLen + classLen;
+            linelen = 120;
 
             BuildRtfHeader(sb, linelen);
             int lineCtr = 0;

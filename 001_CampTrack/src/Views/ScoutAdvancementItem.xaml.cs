@@ -57,7 +57,7 @@ namespace CampTrack.Views {
             }
         }
 
-        public void OnFlagComplete(object sender, ToggledEventArgs e) {
+        public async void OnFlagComplete(object sender, ToggledEventArgs e) {
             ScoutAdvancementVM item = (ScoutAdvancementVM)BindingContext;
             // Staff who cannot save get the switch turned back off, and nothing is saved.
             if (!item.CanSave) {
@@ -71,7 +71,7 @@ namespace CampTrack.Views {
 
             item.IsBusy = true;
             try {
-                Switch_Toggled_Requirement(sender, e);
+                await Switch_Toggled_Requirement(sender, e);
             } catch (Exception ex) {
                 App.LogMsg(ex.ToString());
                 Utilities.DisplayOk(ex.ToString(), "");
@@ -126,7 +126,7 @@ namespace CampTrack.Views {
             }
         }
 
-        private async void Switch_Toggled_Requirement(object sender, ToggledEventArgs e) {
+        private async Task Switch_Toggled_Requirement(object sender, ToggledEventArgs e) {
             bool isToggled = e.Value;
             Switch s = (Switch)sender;
             ScoutAdvancementRequirementJoin sarj = (ScoutAdvancementRequirementJoin)s.BindingContext;

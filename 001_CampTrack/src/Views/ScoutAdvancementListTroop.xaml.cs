@@ -51,11 +51,10 @@ namespace CampTrack.Views
 		}
 
         /// <summary>
-        /// The busy flag only guards the synchronous part of SortClickedCol. It is cleared when the
-        /// first await yields, not when the reload ends, so a repeated tap can start a second
-        /// reload.
+        /// The busy flag guards the whole of SortClickedCol, which is awaited, so a failing reload
+        /// lands in the catch.
         /// </summary>
-        void OnSortClickedCol(object sender, EventArgs e)
+        async void OnSortClickedCol(object sender, EventArgs e)
         {
             if (_isBusy)
             {
@@ -66,7 +65,7 @@ namespace CampTrack.Views
 
             try
             {
-                SortClickedCol(sender, e);
+                await SortClickedCol(sender, e);
             }
             catch (Exception ex)
             {
@@ -82,7 +81,7 @@ namespace CampTrack.Views
 		/// <summary>
 		/// get either the Scouts or Advancements categories selected and display
 		/// </summary>
-		async void SortClickedCol(object sender, EventArgs e)
+		async System.Threading.Tasks.Task SortClickedCol(object sender, EventArgs e)
 		{
             string p = App.GetProdgramAreaKey();
 

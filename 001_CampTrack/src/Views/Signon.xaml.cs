@@ -26,7 +26,7 @@ namespace CampTrack.Views
             await Task.Yield();
         }
 
-        public void OnButtonClick(object sender, EventArgs e)
+        public async void OnButtonClick(object sender, EventArgs e)
         {
             SignonVM vm = (SignonVM)BindingContext;
             // IsBusy ignores taps that arrive while a click is still being handled, and the
@@ -42,7 +42,7 @@ namespace CampTrack.Views
                 string key = ((Button)sender).Text.Substring(0, 3);
 
                 if (key == "Con")
-                    OnContinueClicked(sender, e);
+                    await OnContinueClicked(sender, e);
                 if (key == "Can")
                     OnCancelClicked(sender, e);
                 if (key == "Cha")
@@ -59,7 +59,7 @@ namespace CampTrack.Views
             }
         }
 
-        private async void OnContinueClicked(object sender, EventArgs e)
+        private async Task OnContinueClicked(object sender, EventArgs e)
         {
             SignonVM vm = (SignonVM)BindingContext;
 

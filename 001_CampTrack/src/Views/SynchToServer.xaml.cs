@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -98,14 +99,14 @@ public partial class SynchToServer : ContentPage
                 {
                     vm.CurrentTable = "Checking for server available...";
                     vm.OnViewChanged();
-                    var response = await client.GetAsync(@"http://" + vm.IpAddress + ":8129/NegotiateLastSynch/" + areaKey + "/" + lastTime.ToString("MM-dd-yyyy hh:mm:ss tt"));
+                    var response = await client.GetAsync(@"http://" + vm.IpAddress + ":8129/NegotiateLastSynch/" + areaKey + "/" + lastTime.ToString("MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture));
                     vm.CurrentTable = "Validated Server";
                     vm.OnViewChanged();
                     if (response.IsSuccessStatusCode)
                     {
                         jsonResult = await response.Content.ReadAsStringAsync();
                         jsonResult = jsonResult.Replace(@"""]]", "").Replace(@"[[""", "");
-                        if (DateTime.TryParse(jsonResult, out negotiatedLastTime))
+                        if (DateTime.TryParse(jsonResult, CultureInfo.InvariantCulture, DateTimeStyles.None, out negotiatedLastTime))
                         {
                             jsonResult = @"[[""Yes""]]";
                         }
@@ -137,7 +138,7 @@ public partial class SynchToServer : ContentPage
                         try
                         {
                             response2 = await client.GetAsync(
-                                @"http://" + vm.IpAddress + ":8129/Pull/" + tabIx.ToString() + "/" + weekKey + "/" + areaKey + "/" + negotiatedLastTime.ToString("MM-dd-yyyy hh:mm:ss tt"));
+                                @"http://" + vm.IpAddress + ":8129/Pull/" + tabIx.ToString() + "/" + weekKey + "/" + areaKey + "/" + negotiatedLastTime.ToString("MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture));
                         }
                         catch
                         {
@@ -491,7 +492,7 @@ public partial class SynchToServer : ContentPage
                 string jsonResult2 = string.Empty;
 
                 using var client2 = new HttpClient();
-                var response = await client2.GetAsync(@"http://" + vm.IpAddress + ":8129/SetLastSynch/" + areaKey + "/" + newLastTime.ToString("MM-dd-yyyy hh:mm:ss tt"));
+                var response = await client2.GetAsync(@"http://" + vm.IpAddress + ":8129/SetLastSynch/" + areaKey + "/" + newLastTime.ToString("MM-dd-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture));
                 if (response.IsSuccessStatusCode)
                 {
                     jsonResult2 = await response.Content.ReadAsStringAsync();
