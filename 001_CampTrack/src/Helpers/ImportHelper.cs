@@ -632,6 +632,7 @@ namespace CampTrack.Helpers
 
 				Dictionary<string, string> troopRef = new Dictionary<string, string>();
 				Dictionary<string, string> troopSanityCheck = new Dictionary<string, string>();
+				Dictionary<string, string> troopFullName = new Dictionary<string, string>();
 
 				// Figure out where required fields are located in the spreadsheet
 				List<string> headers = csv[0];
@@ -851,6 +852,7 @@ namespace CampTrack.Helpers
 						}
 						troopCount ++;
 						troopRef.Add(troopName, t.Id);
+						troopFullName.Add(troopName, t.FullName);
 						troopSanityCheck.Add(troopName, council);
 					}
 
@@ -861,9 +863,7 @@ namespace CampTrack.Helpers
 						s.FirstName = row[colFirstName];
 						s.LastName = row[colLastName];
                         s.Name = s.FirstName.Trim() + " " + s.LastName.Trim();
-						// t is the troop created most recently, so RegisteredUnit only matches
-						// when a troop's rows are contiguous in the file.
-						s.RegisteredUnit = t.FullName;
+						s.RegisteredUnit = troopFullName[troopName];
 						s.Troop = troopRef[troopName];
 						s.Active = true;
 						s.LastUpdateTime = updateTime;
@@ -871,10 +871,10 @@ namespace CampTrack.Helpers
                         s.ServerUpdateTime = serverTime;
                         try
 						{
-							// Counted before the insert, so failed inserts are still included.
-							scoutCount ++;
 							s.SetKey(s.Troop, s.Name);
 							App.Database.InsertAsync(s);
+							// Counted after the insert, so a failed insert is not included.
+							scoutCount ++;
 						}
 						catch
 						{

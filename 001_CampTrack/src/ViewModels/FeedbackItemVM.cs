@@ -82,7 +82,7 @@ namespace CampTrack.ViewModels
 
         public string FeeCommentDate
         {
-            get { return _model.FeeCommentDate.ToString("MM/dd/yyyy hh:mm:ss"); }
+            get { return _model.FeeCommentDate.ToString("MM/dd/yyyy hh:mm:ss tt"); }
         }
 
         public string FeeResponse

@@ -752,6 +752,7 @@ namespace CampTrack.Views
             // to.
             App.Database.SaveAsync(thisAttendance);  // write out for candidates not in Att, they need something to tie to          
             aG.Children.Remove(vm.Apply);
+            aG.Children.Remove(vm.SetLP);
             hG.Children.Remove(vm.All);
             // Child 1 of the header grid is taken to be the session name Entry, as the first thing
             // added after Add Scout; changing the header build order would disable a different
@@ -882,9 +883,9 @@ namespace CampTrack.Views
                 var attRec = (AttendanceRequirement)tvb.BindingContext;
                 App.Database.DeleteAsync(attRec);
                 vm.AttendanceRequirements[columnIndex].Remove(attRec);
-                // A lightweight requirement with only Id and Name is enough for the next toggle-on
+                // A lightweight requirement with only Id and Title is enough for the next toggle-on
                 // to rebuild a record.
-                var adv = new AdvancementRequirement {Id = attRec.Requirement, Name = attRec.Name };  // coming in the other way thru AdvancementRequirement                
+                var adv = new AdvancementRequirement {Id = attRec.Requirement, Title = attRec.Name };  // coming in the other way thru AdvancementRequirement                
                 tvb.BindingContext = adv;
             }
             else

@@ -252,7 +252,7 @@ namespace CampTrack.Views
             // Duration bounds are OK
             if (vm.DurationListSelectedIndex == 2 ||
                 vm.DurationListSelectedIndex == 1 ||
-                vm.DurationListSelectedIndex == 1)
+                vm.DurationListSelectedIndex == 0)
             {
                 if (vm.ObjModel.ObjDurationN1 > vm.ObjModel.ObjDurationN2)
                 {

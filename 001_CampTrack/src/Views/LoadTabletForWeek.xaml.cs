@@ -119,7 +119,10 @@ namespace CampTrack.Views
                         else
                             result = await response.Content.ReadAsStringAsync();
                         if (result != "[[\"Yes\"]]")
+                        {
                             Device.BeginInvokeOnMainThread(() => { DisplayAlert("Setup call to server failed", "Correct IP address?  SynchServiceHost.exe Started?  Wifi enabled?", "OK"); });
+                            return;
+                        }
 
                         // The integer table index is sent to the server, so the server's numbering
                         // must match DbTable from Troop through Attendance.

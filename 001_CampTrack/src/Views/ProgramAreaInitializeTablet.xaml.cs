@@ -142,6 +142,7 @@ namespace CampTrack.Views
                                 "Correct IP address?  SynchServiceHost.exe Started?  Wifi enabled?",
                                 "OK");
                             });
+                            return;
                         }
 
                         for (int tabIx = 1; tabIx <= 8; tabIx++)

@@ -559,7 +559,7 @@ namespace CampTrack.Views
 
             foreach (ReportRequirementDescription r in reportRequirementDescriptions)
             {
-                s1 = r.Advancement + "," + r.Id + ",\"" + r.Description + "\"";
+                s1 = r.Advancement + "," + r.Id + ",\"" + r.Description.Replace("\"", "\"\"") + "\"";
                 sb.AppendLine(s1);
             }
         }
@@ -844,7 +844,7 @@ namespace CampTrack.Views
             Reservation res = App.Database.FetchReservationAsync().Result;
             // This format is always 16 characters, which fixes how much padding the reservation
             // name gets.
-            String datetime = DateTime.Now.ToString("MM/dd/yyyy hh:mm");
+            String datetime = DateTime.Now.ToString("MM/dd/yyyy HH:mm");
             // PadRight throws when its width is negative. lineLen must therefore be at least as
             // long as each right-hand value (date, director, phone). A left value longer than the
             // padding is not cut, so it pushes the right value further out.

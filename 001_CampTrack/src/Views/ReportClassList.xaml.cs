@@ -53,10 +53,9 @@ namespace CampTrack.Views
                     classTuple.Col2Width = new GridLength(220, GridUnitType.Absolute);
                     classTuple.Item3 = tuple.Item1;
                     classTuple.Item1 = tuple.Item2 == col1Item2DupCheck ? string.Empty : tuple.Item2;
-                    // Column 2 is blanked on its own match against the previous row, even when
-                    // column 1 changed. A new group that repeats the prior subheading therefore
-                    // shows it blank.
-                    classTuple.Item2 = tuple.Item3 == col2Item2DupCheck ? string.Empty : tuple.Item3;
+                    // Column 2 is blanked only when column 1 also matches the previous row, so a new
+                    // group always shows its first subheading.
+                    classTuple.Item2 = tuple.Item3 == col2Item2DupCheck && tuple.Item2 == col1Item2DupCheck ? string.Empty : tuple.Item3;
                     col2Item2DupCheck = tuple.Item3;
                     col1Item2DupCheck = tuple.Item2;
                 }
