@@ -35,11 +35,15 @@ namespace CampTrack
         #region IOnInitListener implementation
         public void OnInit(OperationResult status)
         {
-            // On a failed init nothing is spoken and speaker stays set, so later calls go to the
-            // unready engine.
+            // On a failed init nothing is spoken and speaker is cleared, so the next call starts a
+            // new engine.
             if (status.Equals(OperationResult.Success))
             {
                 speaker.Speak(toSpeak, QueueMode.Flush, null, null);
+            }
+            else
+            {
+                speaker = null;
             }
         }
         #endregion

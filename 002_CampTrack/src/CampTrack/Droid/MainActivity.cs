@@ -28,11 +28,15 @@ namespace CampTrack.Droid
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
 
             // The three handlers catch managed, unobserved-task and Java-bridged exceptions and
-            // write each to the trace log.
+            // write each to the trace log. Each is removed first, so an activity created again in
+            // the same process does not add it twice.
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
 
+            TaskScheduler.UnobservedTaskException -= TaskSchedulerOnUnobservedTaskException;
             TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
 
+            AndroidEnvironment.UnhandledExceptionRaiser -= EnvironmentException;
             AndroidEnvironment.UnhandledExceptionRaiser += EnvironmentException;
 
             LoadApplication(new App());
