@@ -109,6 +109,15 @@ namespace CampTrack.Tests
             return office;
         }
 
+        /// <summary>From the main menu: Program Areas → Change Program Area → the area → Save; the screen after.</summary>
+        public string ChangeProgramArea(string area)
+        {
+            Do("tap Program Areas");
+            Do("tap Change Program Area");
+            Do("pick " + Id("Picker New Program Area") + " " + area);
+            return Do("tap Save");
+        }
+
         /// <summary>On the Import page: writes the file, picks it, its type and Week 1, and taps Import Data.</summary>
         public string Import(string dir, string type, string csv)
         {

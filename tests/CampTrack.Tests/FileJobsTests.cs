@@ -167,10 +167,7 @@ namespace CampTrack.Tests
         public void Class_advancement_moves_a_scout_from_the_other_class_and_stamps_the_move()
         {
             using var office = Office(out _, SetupCsv, RosterCsv, ClassesCsv);
-            office.Do("tap Program Areas");
-            office.Do("tap Change Program Area");
-            office.Do("pick " + office.Id("Picker New Program Area") + " North Archery");
-            office.Do("tap Save");
+            office.ChangeProgramArea("North Archery");
             office.Do("tap Class Advancement");
             office.Do("tap North Archery Archery B");
             office.Do("tap Add Scout");
@@ -189,10 +186,7 @@ namespace CampTrack.Tests
         {
             using var office = Office(out string dir, SetupCsv, RosterCsv, ClassesCsv);
             // The area's camp director, with a name longer than the class roster's columns.
-            office.Do("tap Program Areas");
-            office.Do("tap Change Program Area");
-            office.Do("pick " + office.Id("Picker New Program Area") + " North Archery");
-            office.Do("tap Save");
+            office.ChangeProgramArea("North Archery");
             office.Do("back");
             office.Do("tap Setup");
             office.Do("tap Staff");

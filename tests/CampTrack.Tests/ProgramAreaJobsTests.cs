@@ -67,10 +67,7 @@ namespace CampTrack.Tests
         {
             string storage = DeviceScreen.NewStorage();
             using var office = DeviceScreen.Office(storage, ("Setup", SetupCsv), ("Roster", RosterCsv), ("Classes", ClassesCsv));
-            office.Do("tap Program Areas");
-            office.Do("tap Change Program Area");
-            office.Do("pick " + office.Id("Picker New Program Area") + " North Shooting Sports");
-            Assert.Contains("Header: Setup | Week 1 | North Shooting Sports", office.Do("tap Save"));
+            Assert.Contains("Header: Setup | Week 1 | North Shooting Sports", office.ChangeProgramArea("North Shooting Sports"));
             return storage;
         }
 
